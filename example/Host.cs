@@ -87,5 +87,6 @@ public class Host {
         return s.Append($" music {(c.Music.isPlaying ? "on" : "off")}").ToString();
     }
 
-    static float Value(Component owner, string child) => owner.transform.FindChild(child).GetComponent<MeshRenderer>().material.GetFloat("_Value");
+    /// <summary>The _Value of the named child's material.</summary>
+    public static float Value(Component owner, string child) => owner.transform.FindChild(child).GetComponent<MeshRenderer>().material.GetFloat("_Value");
 }
