@@ -100,13 +100,13 @@ public class GameTests {
         Controller.GameTime = 10;
         Hero.HitPoints = 1000;
         Grab();
-        At("mouse 1024 0");
-        foreach (double seconds in new[] { 0.1, 5 }) {
+        foreach (var (seconds, x, y) in new[] { (0.1, 1, -1), (5.0, -1, 1) }) {
+            At($"mouse {512 + 512 * x} {384 + 384 * y}");
             Play(seconds);
             float progress = Controller.GameProgress;
             Vector2 position = Find<SwordController>().GetComponent<Rigidbody2D>().position;
-            Assert.Equal(500 - 300 * progress, position.x, 1.0);
-            Assert.Equal(-350 + 250 * progress, position.y, 1.0);
+            Assert.Equal(x * (500 - 300 * progress), position.x, 1.0);
+            Assert.Equal(y * (350 - 250 * progress), position.y, 1.0);
         }
         Assert.InRange(Controller.GameProgress, 0.5f, 0.52f);
     }

@@ -6,7 +6,7 @@ namespace UnityEngine {
         Material _material;
 
         /// <summary>This renderer's own material.</summary>
-        public Material material { get => _material ??= new Material(); set => _material = value; }
+        public Material material => _material ??= new Material();
 
         internal override Component Copy(GameObject owner) {
             var copy = (Renderer)base.Copy(owner);

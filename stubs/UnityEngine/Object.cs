@@ -135,7 +135,7 @@ namespace UnityEngine {
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = new Vector3(1, 1, 1);
         public Quaternion rotation { get; set; } = Quaternion.identity;
-        public Transform parent { get => _parent; set => SetParent(value); }
+        public Transform parent => _parent;
         public int childCount => _children.Count;
 
         public Vector3 position {
