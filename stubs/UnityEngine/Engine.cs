@@ -32,6 +32,7 @@ namespace UnityEngine {
             foreach (GameObject o in Objects.ToList()) {
                 Kill(o);
             }
+            StopInactive();
             _doomed.Clear();
             _pendingLevel = -1;
             Application.loadedLevel = level;
@@ -62,6 +63,7 @@ namespace UnityEngine {
             foreach (Object o in _doomed.ToList()) {
                 Kill(o);
             }
+            StopInactive();
             _doomed.Clear();
             if (_pendingLevel >= 0) {
                 Load(_pendingLevel);
@@ -159,7 +161,6 @@ namespace UnityEngine {
                 o.transform._parent?._children.Remove(o.transform);
                 o._components.ForEach(c => c._destroyed = true);
                 Objects.Remove(o);
-                StopInactive();
             }
         }
     }
