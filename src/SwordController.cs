@@ -145,8 +145,9 @@ public class SwordController : MonoBehaviour
 
         var angle = sword.transform.rotation.eulerAngles.z;
 
-        // Plays the whoosh while the blade is turned within whooshMaxAngle degrees of 180.
-        if (Mathf.Abs(angle - 180) < whooshMaxAngle)
+        // Starts the whoosh while the blade is turned within whooshMaxAngle degrees of 180, unless it
+        // is still playing.
+        if (Mathf.Abs(angle - 180) < whooshMaxAngle && !GetComponent<AudioSource>().isPlaying)
         {
             GetComponent<AudioSource>().Play();
         }

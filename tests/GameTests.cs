@@ -82,7 +82,7 @@ public class GameTests {
         At("mouse 700 300");
         Play(0.1);
         Assert.Equal(new Vector2(188, -84), point.GetComponent<Rigidbody2D>().position);
-        Assert.True(point.GetComponent<AudioSource>().isPlaying);
+        Assert.True(point.GetComponent<AudioSource>().time > 0.05f, "the whoosh plays through, not restarted each frame");
         point.sword.transform.rotation = Quaternion.Euler(0, 0, 90);
         point.GetComponent<AudioSource>().Stop();
         Play(0.1);

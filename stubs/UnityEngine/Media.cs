@@ -37,14 +37,24 @@ namespace UnityEngine {
 
     /// <summary>The stand-in's own base for what plays: playing or not, until stopped.</summary>
     public class Playable : Component {
+        internal double _playedAt;
+
         public bool isPlaying { get; private set; }
 
-        public void Play() => isPlaying = true;
+        /// <summary>Starts from the beginning, also when already playing.</summary>
+        public void Play() {
+            isPlaying = true;
+            _playedAt = Time._time;
+        }
+
         public void Stop() => isPlaying = false;
     }
 
     public class AudioSource : Playable {
         public bool playOnAwake;
+
+        /// <summary>Seconds since Play last started the sound; 0 when it is not playing.</summary>
+        public float time => isPlaying ? (float)(Time._time - _playedAt) : 0f;
 
         public void Pause() => Stop();
 
