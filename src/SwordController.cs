@@ -39,12 +39,12 @@ public class SwordController : MonoBehaviour
 
         var startTime = Time.time;
 
-        const float speed = 1f;                
+        const float duration = 1f;
 
         // Runs for one second of game time, moving from start to target in a straight line.
-        for (; startTime > Time.time - speed; )
+        while (startTime > Time.time - duration)
         {
-            _swordPoint.position = Vector2.Lerp (startPos, targetPos, (Time.time-startTime) / speed);
+            _swordPoint.position = Vector2.Lerp (startPos, targetPos, (Time.time-startTime) / duration);
             yield return new WaitForFixedUpdate();
         }
 
