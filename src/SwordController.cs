@@ -35,7 +35,7 @@ public class SwordController : MonoBehaviour
         // Waits for a physics step so the start position read below is current.
         yield return new WaitForFixedUpdate();
         Vector2 startPos = _swordPoint.position;
-        Vector2 targetPos = (Vector2)SwordLastWayTarget.position;
+        Vector2 targetPos = SwordLastWayTarget.position;
 
         var startTime = Time.time;
 
@@ -131,7 +131,7 @@ public class SwordController : MonoBehaviour
 
             // MovePosition moves the body through physics, so the sword gets a velocity that Sword
             // uses for damage.
-            _swordPoint.MovePosition((Vector2)position);
+            _swordPoint.MovePosition(position);
             
         }
     }
