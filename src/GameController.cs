@@ -43,9 +43,9 @@ public class GameController : MonoBehaviour {
     }
 
     IEnumerator StartFight() {
-        bool dialog1Finished = false;
-        bool dialog2Finished = false;
-        bool dialog3Finished = false;
+        bool dialog1Started = false;
+        bool dialog2Started = false;
+        bool dialog3Started = false;
         int heroSprite = 0;
         float startTime = Time.time;
 	    // Loops while elapsed time is under GameTime, which is 220 s by default.
@@ -76,18 +76,18 @@ public class GameController : MonoBehaviour {
             // Each flag makes its dialog start only once. Dialogs start at 51, 100 and 150 s and
             // last 12, 16 and 24 s. Retiming them so they overlap would make them fight over the
             // same balloons.
-            if (Time.time - startTime > 51f && !dialog1Finished) {
-                dialog1Finished = true;
+            if (Time.time - startTime > 51f && !dialog1Started) {
+                dialog1Started = true;
                 StartCoroutine(Dialog1());
             }
 
-            if (Time.time - startTime > 100f && !dialog2Finished) {
-                dialog2Finished = true;
+            if (Time.time - startTime > 100f && !dialog2Started) {
+                dialog2Started = true;
                 StartCoroutine(Dialog2());
             }
             
-            if (Time.time - startTime > 150f && !dialog3Finished) {
-                dialog3Finished = true;
+            if (Time.time - startTime > 150f && !dialog3Started) {
+                dialog3Started = true;
                 StartCoroutine(Dialog3());
             }
 
