@@ -53,9 +53,7 @@ public class MonsterManager : MonoBehaviour
 
         // Spawns once more than 1/monstersPerSecond seconds have passed; at 2 per second that is
         // any gap over 0.5 s.
-        var spawn = (Time.time - lastSpawnedTime) * monstersPerSecond > 1;
-
-        return spawn;
+        return (Time.time - lastSpawnedTime) * monstersPerSecond > 1;
     }
 
     void SpawnEnemy(int index)
@@ -97,9 +95,7 @@ public class MonsterManager : MonoBehaviour
 
         // Tier grows linearly over gameDuration and stays at the last prefab once time runs past
         // it.
-        var index = Mathf.Min(prefabs.Length -1, Mathf.FloorToInt((timeOffset / gameDuration) * prefabs.Length));
-
-        return index;
+        return Mathf.Min(prefabs.Length -1, Mathf.FloorToInt((timeOffset / gameDuration) * prefabs.Length));
     }
 
     public void StartSpawning()
